@@ -42,9 +42,9 @@ namespace Celeste.Mod.StrawberryFriend.Entities
 
         public void UpdateSettings()
         {
-            // The sprite is only replaced when the look changed, so the running animation is kept.
             // The sign of X is the facing, kept across a change of look.
             float flip = sprite != null && sprite.Scale.X < 0 ? -1f : 1f;
+            // The sprite is only replaced when the look changed, so the running animation is kept.
             if (berryType != Settings.BerryType)
             {
                 if (sprite != null)
