@@ -28,7 +28,7 @@ namespace Celeste.Mod.StrawberryFriend
 
         }
 
-        public void unLoad()
+        public void Unload()
         {
             Logger.Log(LogLevel.Info, "Berry", "Unloaded StrawberryFollower.");
             Everest.Events.Player.OnDie -= onPlayerDie;
@@ -96,10 +96,10 @@ namespace Celeste.Mod.StrawberryFriend
             if (!(Engine.Scene is Level level))
                 return;
 
-            var berarry = level.Entities.FindAll<StrawberryFollower>();
-            foreach (StrawberryFollower berarri in berarry)
+            var followers = level.Entities.FindAll<StrawberryFollower>();
+            foreach (StrawberryFollower follower in followers)
             {
-                berarri.UpdateSettings();
+                follower.UpdateSettings();
             }
 
         }

@@ -41,7 +41,7 @@ namespace Celeste.Mod.StrawberryFriend
 
        public override void Unload()
        {
-        followerManager.unLoad();
+        followerManager.Unload();
        }
     }
 }
