@@ -92,14 +92,14 @@ namespace Celeste.Mod.StrawberryFriend
         }
         public void CreateBerryXEntry(TextMenu menu, bool inGame)
         {
-            menu.Add(new TextMenu.Slider(Dialog.Clean("SETTING_BERRY_X"), i => i.ToString(), -32, 32, BerryX).Change(newsize => {
-                BerryX = newsize;
+            menu.Add(new TextMenu.Slider(Dialog.Clean("SETTING_BERRY_X"), i => i.ToString(), -32, 32, BerryX).Change(newX => {
+                BerryX = newX;
                 FollowerManager.RefreshSettings(); 
             }));
         }
         public void CreateBerryYEntry(TextMenu menu, bool inGame) {
-            menu.Add(new TextMenu.Slider(Dialog.Clean("SETTING_BERRY_Y"), i => i.ToString(), -32, 32, BerryY).Change(newsize => { 
-                BerryY = newsize; 
+            menu.Add(new TextMenu.Slider(Dialog.Clean("SETTING_BERRY_Y"), i => i.ToString(), -32, 32, BerryY).Change(newY => { 
+                BerryY = newY; 
                 FollowerManager.RefreshSettings();
             }));
         }
@@ -127,20 +127,19 @@ namespace Celeste.Mod.StrawberryFriend
          * Toggle Functions *
          ********************/
 
-        public void CreateToggle(TextMenuExt.SubMenu SubMenu, string name, bool setting)
+        public void CreateToggle(TextMenuExt.SubMenu submenu, string name, bool setting)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), setting).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), setting).Change(newValue =>
             {
-                setting = setting;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed {setting} value to {newValue}");
                 FollowerManager.RefreshSettings();
             })
             );
 
         }
-        public void EffectToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void EffectToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableEffects).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableEffects).Change(newValue =>
             {
                 // Flips the stored value rather than copying newValue. This stays in step because
                 // the OnOff starts from the same stored value and each change toggles once.
@@ -151,9 +150,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void NoiseToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void NoiseToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableNoise).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableNoise).Change(newValue =>
             {
                 EnableNoise = !EnableNoise;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed EnableNoise to {newValue}");
@@ -162,9 +161,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void CollectionSoundToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void CollectionSoundToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableCollectionSound).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableCollectionSound).Change(newValue =>
             {
                 EnableCollectionSound = !EnableCollectionSound;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed EnableCollectionSound to {newValue}");
@@ -173,9 +172,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void BloomToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void BloomToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableBloom).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableBloom).Change(newValue =>
             {
                 EnableBloom = !EnableBloom;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed EnableBloom to {newValue}");
@@ -184,9 +183,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void DeathEffectToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void DeathEffectToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableDeathEffect).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableDeathEffect).Change(newValue =>
             {
                 EnableDeathEffect = !EnableDeathEffect;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed EnableDeathEffect to {newValue}");
@@ -195,9 +194,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void TurnToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void TurnToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableTurning).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), EnableTurning).Change(newValue =>
             {
                 EnableTurning = !EnableTurning;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed EnableTurning to {newValue}");
@@ -206,9 +205,9 @@ namespace Celeste.Mod.StrawberryFriend
             );
 
         }
-        public void AppearOnTopToggle(TextMenuExt.SubMenu SubMenu, string name)
+        public void AppearOnTopToggle(TextMenuExt.SubMenu submenu, string name)
         {
-            SubMenu.Add(new TextMenu.OnOff(Dialog.Clean(name), AppearOnTop).Change(newValue =>
+            submenu.Add(new TextMenu.OnOff(Dialog.Clean(name), AppearOnTop).Change(newValue =>
             {
                 AppearOnTop = !AppearOnTop;
                 Logger.Log(LogLevel.Info, "StrawBerryFriend", $"Changed AppearOnTop to {newValue}");
@@ -227,8 +226,7 @@ namespace Celeste.Mod.StrawberryFriend
 
         public void CreateSubMenuEntry(TextMenu menu, bool inGame)
         {
-            bool onReset = false;
-            var submenu = new TextMenuExt.SubMenu(Dialog.Clean("SETTING_SUBMENU"), onReset);
+            var submenu = new TextMenuExt.SubMenu(Dialog.Clean("SETTING_SUBMENU"), false);
             menu.Add(submenu);
 
             // Call order sets the order of the items in the submenu.
