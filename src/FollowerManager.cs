@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Celeste.Mod.StrawberryFriend.Entities;
 using Monocle;
-using MonoMod.RuntimeDetour;
 
 namespace Celeste.Mod.StrawberryFriend
 {

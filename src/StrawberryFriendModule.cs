@@ -1,5 +1,4 @@
 using Celeste.Mod.StrawberryFriend.Entities;
-using Monocle;
 using System;
 
 namespace Celeste.Mod.StrawberryFriend

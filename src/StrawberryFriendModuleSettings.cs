@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using Microsoft.Xna.Framework;
-using TextMenu = Celeste.TextMenu;
-using TextMenuExt = Celeste.TextMenuExt;
-using static Celeste.Mod.StrawberryFriend.StrawberryFriendModuleSettings;
 
 namespace Celeste.Mod.StrawberryFriend
 {

@@ -1,8 +1,6 @@
 using System;
 using Monocle;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Celeste;
 
 namespace Celeste.Mod.StrawberryFriend.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Monocle;
-using Celeste;
 
 namespace Celeste.Mod.StrawberryFriend.Entities
 {
