@@ -91,7 +91,7 @@ namespace Celeste.Mod.StrawberryFriend.Entities
             {
                 // Eight copies 45 degrees apart, with the ring turning a quarter turn over the
                 // effect. The radius eases out to 24, scaled by berrySize/15.
-                Vector2 at = Calc.AngleToVector((i / 8f + ease * 0.25f) * 6.28318548f, Ease.CubeOut(ease) * 24f) * (berrySize/15f);
+                Vector2 at = Calc.AngleToVector((i / 8f + ease * 0.25f) * MathHelper.TwoPi, Ease.CubeOut(ease) * 24f) * (berrySize/15f);
                 mTexture.DrawCentered(position + at + new Vector2(-1f, 0), Color.Black, new Vector2(scale, scale));
                 mTexture.DrawCentered(position + at + new Vector2(1f, 0), Color.Black, new Vector2(scale, scale));
                 mTexture.DrawCentered(position + at + new Vector2(0, -1f), Color.Black, new Vector2(scale, scale));
@@ -99,7 +99,7 @@ namespace Celeste.Mod.StrawberryFriend.Entities
             }
             for (int i = 0; i < 8; i++)
             {
-                Vector2 at2 = Calc.AngleToVector((i / 8f + ease * 0.25f) * 6.28318548f, Ease.CubeOut(ease) * 24f) * (berrySize / 15f);
+                Vector2 at2 = Calc.AngleToVector((i / 8f + ease * 0.25f) * MathHelper.TwoPi, Ease.CubeOut(ease) * 24f) * (berrySize / 15f);
                 mTexture.DrawCentered(position + at2, drawColor, new Vector2(scale, scale));
             }
         }
