@@ -87,8 +87,7 @@ public static class Audio
 
 public class BloomPoint : Component
 {
-    public float Alpha, Radius;
-    public BloomPoint(float alpha, float radius) : base(false, true) { Alpha = alpha; Radius = radius; }
+    public BloomPoint(float alpha, float radius) : base(false, true) { }
 }
 
 public class Strawberry

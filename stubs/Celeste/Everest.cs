@@ -22,7 +22,6 @@ public static class Logger
 public class EverestModuleMetadata
 {
     public string Name { get; set; }
-    public string Version { get; set; }
     public string DLL { get; set; }
 }
 
